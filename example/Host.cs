@@ -64,7 +64,6 @@ public static class Host
         var snake = Make("Snake", holder, typeof(Snake));
         snake.tag = "Snake";
 
-
         var gm = Make("GameManager", null, typeof(GameManager), typeof(GoogleAnalyticsV3), typeof(FBAudience));
         Manager = gm.GetComponent<GameManager>();
         Manager.fbaudience = gm.GetComponent<FBAudience>();
@@ -138,7 +137,14 @@ public static class Host
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            if (line.Trim().Length > 0) Console.WriteLine(Command(line));
+            try
+            {
+                if (line.Trim().Length > 0) Console.WriteLine(Command(line));
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+            {
+                Console.WriteLine("bad arguments: " + line);
+            }
         }
     }
 }

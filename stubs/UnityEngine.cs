@@ -63,7 +63,6 @@ namespace UnityEngine
         IEnumerable<GameObject> Tree() => new[] { this }.Concat(transform.kids.ToList().SelectMany(k => k.gameObject.Tree()));
 
         public T GetComponent<T>() where T : Component => transform as T ?? comps.OfType<T>().FirstOrDefault();
-        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type t)
         {

@@ -103,9 +103,9 @@ public class GameManager : MonoBehaviour
     /// </summary>
     void StartGame()
     {
-        GameObject.FindGameObjectsWithTag("Food").ToList().ForEach(qq => { Destroy(qq); });
+        GameObject.FindGameObjectsWithTag("Food").ToList().ForEach(food => { Destroy(food); });
 
-        GameObject.FindGameObjectsWithTag("Snake").ToList().ForEach(qq => { Destroy(qq); });
+        GameObject.FindGameObjectsWithTag("Snake").ToList().ForEach(snake => { Destroy(snake); });
 
         // The nickname is saved before the snake is built, and the snake then reads it back from
         // PlayerPrefs.
@@ -175,13 +175,13 @@ public class GameManager : MonoBehaviour
     }
 
     //뱀이나 바이러스 부스러진 좌표에 넘겨 찍어내기
-    public static void FoodAdd(Vector3 V3)
+    public static void FoodAdd(Vector3 position)
     {
 
         GameObject go = Instantiate(FoodPrefab_s) as GameObject;
         go.transform.SetParent(FoodCont_s.transform);
         go.transform.localScale = new Vector3(1, 1, 1);
-        go.transform.localPosition = V3;
+        go.transform.localPosition = position;
         go.transform.GetChild(0).GetComponent<Image>().color = ColorArray[UnityEngine.Random.Range(0, ColorArray.Length)];
 
         FoodCount++;
@@ -307,12 +307,12 @@ public class GameManager : MonoBehaviour
         if (selected_scene_name == 1) { 
             // Forward points from the head to the touch point on the z = 0 plane, and up is -z,
             // which keeps the rotation in the 2D plane.
-            var qq = Quaternion.LookRotation
+            var toFinger = Quaternion.LookRotation
             (
                 GetWorldPos(fingerPos) - Snake00.Head.transform.position,
                 new Vector3(0f, 0f, -1f)
             );
-            Snake00.Head.transform.rotation = Quaternion.Slerp(Snake00.Head.transform.rotation, qq, Time.deltaTime * 5);
+            Snake00.Head.transform.rotation = Quaternion.Slerp(Snake00.Head.transform.rotation, toFinger, Time.deltaTime * 5);
         }
     }
 
@@ -331,12 +331,12 @@ public class GameManager : MonoBehaviour
     {
         if (selected_scene_name == 1)
         {
-            var qq = Quaternion.LookRotation
+            var toFinger = Quaternion.LookRotation
             (
                 GetWorldPos(fingerPos) - Snake00.Head.transform.position,
                 new Vector3(0f, 0f, -1f)
             );
-            Snake00.Head.transform.rotation = Quaternion.Slerp(Snake00.Head.transform.rotation, qq, Time.deltaTime * 5);
+            Snake00.Head.transform.rotation = Quaternion.Slerp(Snake00.Head.transform.rotation, toFinger, Time.deltaTime * 5);
         }
     }
 
@@ -447,19 +447,20 @@ public class GameManager : MonoBehaviour
     public static int selected_scene_name = 0;
     public GameObject[] scene_array;
     /// <summary>
-    /// Activates scene ssn1 and hides every other scene; a non-negative ssn2 stays active as well
-    /// as an overlay. Both indices must be inside scene_array, and each switch logs a screen view.
+    /// Activates scene and hides every other scene; a non-negative overlayScene stays active as
+    /// well as an overlay. Both indices must be inside scene_array, and each switch logs a screen
+    /// view.
     /// </summary>
-    public void chooseScene(int ssn1, int ssn2 = -1)
+    public void chooseScene(int scene, int overlayScene = -1)
     {
-        selected_scene_name = ssn1;
+        selected_scene_name = scene;
 
         for (int i = 0; i < scene_array.Length; i++)
         {
             if (selected_scene_name != i) scene_array[i].SetActive(false);
         }
         scene_array[selected_scene_name].SetActive(true);
-        if (ssn2 != -1) scene_array[ssn2].SetActive(true);
+        if (overlayScene != -1) scene_array[overlayScene].SetActive(true);
 
         GAv3.LogScreen("scene_" + selected_scene_name);
     }

@@ -13,7 +13,7 @@ public class Scene_01_ScoreCont : MonoBehaviour {
     /// <summary>
     /// Refresh interval in seconds.
     /// </summary>
-    float t = 2f; //적용값.
+    float refreshInterval = 2f; //적용값.
 
     public Scene_01_ScoreCont()
     {
@@ -26,7 +26,7 @@ public class Scene_01_ScoreCont : MonoBehaviour {
     void Update()
     {
         time += Time.deltaTime;
-        if (time > t)
+        if (time > refreshInterval)
         {
             TableRefresh();
             time = 0;
@@ -37,7 +37,7 @@ public class Scene_01_ScoreCont : MonoBehaviour {
     void TableRefresh() {
         // Scans every Snake in the scene on each refresh and sorts by energy, highest first.
         Snake[] unsortedArray = GameObject.FindObjectsOfType<Snake>();
-        Snake[] items = unsortedArray.OrderBy(qq=>-qq.energy).ToArray();
+        Snake[] items = unsortedArray.OrderBy(snake=>-snake.energy).ToArray();
 
 
         for (int i = 0; i < 8; i++)

@@ -66,8 +66,8 @@ public class Snake : MonoBehaviour
             }
             if (nearest != null)
             {
-                var qq = Quaternion.LookRotation(nearest.localPosition - Head.transform.localPosition, new Vector3(0f, 0f, -1f));
-                Head.transform.rotation = Quaternion.Slerp(Head.transform.rotation, qq, Time.deltaTime * 5);
+                var toFood = Quaternion.LookRotation(nearest.localPosition - Head.transform.localPosition, new Vector3(0f, 0f, -1f));
+                Head.transform.rotation = Quaternion.Slerp(Head.transform.rotation, toFood, Time.deltaTime * 5);
             }
         }
 

@@ -90,7 +90,7 @@ public static class Host
     public static string Command(string line)
     {
         string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        GameObject screen = Manager.scene_array[GameManager.selected_scene_name];
+        GameObject screen = Manager.scene_array[GameManager.selected_scene_index];
         switch (w.FirstOrDefault())
         {
             case "name": Manager.Scene00InputField.text = line.Trim().Length > 4 ? line.Trim().Substring(5) : ""; break;
@@ -118,7 +118,7 @@ public static class Host
 
     static string Show()
     {
-        int n = GameManager.selected_scene_name;
+        int n = GameManager.selected_scene_index;
         string s = "screen " + n;
         if (n == 0) s += ": name \"" + Manager.Scene00InputField.text + "\"";
         if (n == 2) s += ": score " + Manager.GameOverScoreText.text;

@@ -84,7 +84,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     void LateUpdate()
     {
-        if (selected_scene_name == 1)
+        if (selected_scene_index == 1)
         {
             // Lerp by deltaTime * 1.3 closes about 2% of the gap per frame at 60 fps. The z clamp
             // pulls the camera back with energy: energy 500 gives -15 - 8.5 = -23.5, and energy
@@ -304,7 +304,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     void FingerGestures_OnFingerMove(int fingerIndex, Vector2 fingerPos)
     {
-        if (selected_scene_name == 1) { 
+        if (selected_scene_index == 1) { 
             // Forward points from the head to the touch point on the z = 0 plane, and up is -z,
             // which keeps the rotation in the 2D plane.
             var toFinger = Quaternion.LookRotation
@@ -329,7 +329,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     void FingerGestures_OnFingerStationary(int fingerIndex, Vector2 fingerPos, float elapsedTime)
     {
-        if (selected_scene_name == 1)
+        if (selected_scene_index == 1)
         {
             var toFinger = Quaternion.LookRotation
             (
@@ -444,7 +444,7 @@ public class GameManager : MonoBehaviour
     {
     }
 
-    public static int selected_scene_name = 0;
+    public static int selected_scene_index = 0;
     public GameObject[] scene_array;
     /// <summary>
     /// Activates scene and hides every other scene; a non-negative overlayScene stays active as
@@ -453,16 +453,16 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public void chooseScene(int scene, int overlayScene = -1)
     {
-        selected_scene_name = scene;
+        selected_scene_index = scene;
 
         for (int i = 0; i < scene_array.Length; i++)
         {
-            if (selected_scene_name != i) scene_array[i].SetActive(false);
+            if (selected_scene_index != i) scene_array[i].SetActive(false);
         }
-        scene_array[selected_scene_name].SetActive(true);
+        scene_array[selected_scene_index].SetActive(true);
         if (overlayScene != -1) scene_array[overlayScene].SetActive(true);
 
-        GAv3.LogScreen("scene_" + selected_scene_name);
+        GAv3.LogScreen("scene_" + selected_scene_index);
     }
 
     public void tagDelete(string t)

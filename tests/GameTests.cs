@@ -56,7 +56,7 @@ public class GameTests
     {
         GameManager gm = StartRound();
         string[] names = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "NickName.txt")).Split(',');
-        Assert.Equal(1, GameManager.selected_scene_name);
+        Assert.Equal(1, GameManager.selected_scene_index);
         Assert.Equal("Tester", PlayerPrefs.GetString("nickname"));
         Assert.Equal("Tester", gm.Snake00.nickname);
         Assert.Equal(8, Snakes().Length);
@@ -68,7 +68,7 @@ public class GameTests
         gm.GameOver(10);
         Host.Command("click Button_00_TryAgain");
         Host.Command("wait 1");
-        Assert.Equal(1, GameManager.selected_scene_name);
+        Assert.Equal(1, GameManager.selected_scene_index);
         Assert.DoesNotContain(oldPlayer, Snakes());
         Assert.DoesNotContain(oldFood, Food());
         Assert.Equal(8, Snakes().Length);

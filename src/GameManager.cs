@@ -110,7 +110,7 @@ public class GameManager : MonoBehaviour
         // The nickname is saved before the snake is built, and the snake then reads it back from
         // PlayerPrefs.
         PlayerPrefs.SetString("nickname", Scene00InputField.text);
-        Snake00 = Instantiate(SnakePrefab) as Snake;
+        Snake00 = Instantiate(SnakePrefab);
         Snake00.transform.SetParent(GameCont.transform);
         Snake00.transform.localScale = new Vector3(1, 1, 1);
         Snake00.CreatBody(0, new Vector2(0, 0));
@@ -132,7 +132,7 @@ public class GameManager : MonoBehaviour
     {
         for (int i = 0; i < count; i++)
         {
-            Snake SnakeNext = Instantiate(SnakePrefab) as Snake;
+            Snake SnakeNext = Instantiate(SnakePrefab);
             SnakeNext.transform.SetParent(GameCont.transform);
             SnakeNext.transform.localScale = new Vector3(1, 1, 1);
             SnakeNext.CreatBody(UnityEngine.Random.Range(100, 1000), new Vector3(UnityEngine.Random.Range(-2000, 2000), UnityEngine.Random.Range(-2000, 2000), 0));
@@ -146,7 +146,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public void AddBot()
     {
-        Snake SnakeNext = Instantiate(SnakePrefab) as Snake;
+        Snake SnakeNext = Instantiate(SnakePrefab);
         SnakeNext.transform.SetParent(GameCont.transform);
         SnakeNext.transform.localScale = new Vector3(1, 1, 1);
         SnakeNext.CreatBody(0, new Vector3(UnityEngine.Random.Range(-2000, 2000), UnityEngine.Random.Range(-2000, 2000), 0));
@@ -162,7 +162,7 @@ public class GameManager : MonoBehaviour
         // so ColorArray must not be empty.
         for (int i = 0; i < count; i++)
         {
-            GameObject go = Instantiate(FoodPrefab_s) as GameObject;
+            GameObject go = Instantiate(FoodPrefab_s);
             go.transform.SetParent(FoodCont_s.transform);
             go.transform.localScale = new Vector3(1, 1, 1);
             go.transform.localPosition = new Vector3(UnityEngine.Random.Range(-2000, 2000), UnityEngine.Random.Range(-2000, 2000), 0);
@@ -178,7 +178,7 @@ public class GameManager : MonoBehaviour
     public static void FoodAdd(Vector3 position)
     {
 
-        GameObject go = Instantiate(FoodPrefab_s) as GameObject;
+        GameObject go = Instantiate(FoodPrefab_s);
         go.transform.SetParent(FoodCont_s.transform);
         go.transform.localScale = new Vector3(1, 1, 1);
         go.transform.localPosition = position;

@@ -33,7 +33,7 @@ public class Snake : MonoBehaviour
 
     GameObject AddSegment(Vector3 position)
     {
-        GameObject go = Instantiate(GameManager.SnakeTrailPrefab) as GameObject;
+        GameObject go = Instantiate(GameManager.SnakeTrailPrefab);
         go.transform.SetParent(transform);
         go.transform.localScale = new Vector3(1, 1, 1);
         go.transform.localPosition = position;

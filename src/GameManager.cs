@@ -500,9 +500,7 @@ public class GameManager : MonoBehaviour
         } else
         {
             int mask = 1 << 8 | 1 << 9 | 1 << 10;
-            Ray ray2D = Camera.main.ScreenPointToRay(screenPos);
-            
-            RaycastHit2D hit2D = Physics2D.GetRayIntersection(ray2D, 1000f, mask);
+            RaycastHit2D hit2D = Physics2D.GetRayIntersection(ray, 1000f, mask);
             if (hit2D) return hit2D.collider.gameObject;
         }
 

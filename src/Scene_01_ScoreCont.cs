@@ -36,8 +36,7 @@ public class Scene_01_ScoreCont : MonoBehaviour {
 
     void TableRefresh() {
         // Scans every Snake in the scene on each refresh and sorts by energy, highest first.
-        Snake[] unsortedArray = GameObject.FindObjectsOfType<Snake>();
-        Snake[] items = unsortedArray.OrderBy(snake=>-snake.energy).ToArray();
+        Snake[] items = GameObject.FindObjectsOfType<Snake>().OrderBy(snake=>-snake.energy).ToArray();
 
 
         for (int i = 0; i < 8; i++)
@@ -46,7 +45,7 @@ public class Scene_01_ScoreCont : MonoBehaviour {
             {
                 transform.GetChild(1).GetChild(i).GetComponent<Text>().text = "     " + (i + 1) + ". " + items[i].nickname;
                 // Displayed score is energy * 7 + 10, so energy 100 shows 710.
-                transform.GetChild(0).GetChild(i).GetComponent<Text>().text = ((items[i].energy) * (10 - 3) + 10) + "     ";
+                transform.GetChild(0).GetChild(i).GetComponent<Text>().text = (items[i].energy * 7 + 10) + "     ";
                 // Each row takes the snake's own color with its alpha lowered by 0.4.
                 transform.GetChild(0).GetChild(i).GetComponent<Text>().color = items[i].SelectColor - new Color(0,0,0,0.4f);
                 transform.GetChild(1).GetChild(i).GetComponent<Text>().color = items[i].SelectColor - new Color(0, 0, 0, 0.4f);
